@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class KitCatNpcTrigger : GameTrigger
+{
+	// GameTrigger plugin
+
+}

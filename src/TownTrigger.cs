@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TownTrigger : GameTrigger
+{
+    // GameTrigger plugin
+    public string townId;
+}
