@@ -89,6 +89,7 @@ using Rewired.Integration.UnityUI;
             // Max wave starts at the first wave so the label never shows 0.
             m_MaxWave = m_Wave = 1;
 
+            m_CatEntity = new CatEntity();
             RefreshStats();
 
             m_StatusText.text = string.Empty;
@@ -133,8 +134,7 @@ using Rewired.Integration.UnityUI;
         /// </summary>
         private void HandleClickAddStat(int index)
         {
-            // Nothing is assigned to m_CatEntity here, so while it stays null every stat click is
-            // ignored.
+            // m_CatEntity is created in Initialize; a click before that is ignored.
             if (null == m_CatEntity)
                 return;
 

@@ -55,8 +55,8 @@ public class IconText : MonoBehaviour {
     public void SetText(string text, float duration) {
         this.text.text = text;
 
-        // It is the icon's alpha that is zeroed here, while the text fades in.
-        icon.SetAlpha(0.0f);
+        // The text starts transparent and fades in over the duration.
+        this.text.SetAlpha(0.0f);
         this.text.DOFade(1.0f, duration);
     }
 

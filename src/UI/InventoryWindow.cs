@@ -1,0 +1,34 @@
+using UnityEngine;
+using UniRx;
+
+/// <summary>
+/// The player's inventory. Open while active; InventoryAction TOGGLE opens or closes it.
+/// </summary>
+public class InventoryWindow : MonoBehaviour
+{
+    private Inventory inventory;
+
+    public void Initialize(Inventory inventory)
+    {
+        this.inventory = inventory;
+        Game.gameStream.EventsOfType<InventoryAction>()
+            .Where(a => a.type == InventoryAction.ActionType.TOGGLE)
+            .Subscribe(a => {
+                if (gameObject.activeSelf) Hide();
+                else Show();
+            })
+            .AddTo(this);
+    }
+
+    public void Show()
+    {
+        gameObject.SetActive(true);
+        Game.instance.gameData.system.IsInventoryOpened = true;
+    }
+
+    public void Hide()
+    {
+        gameObject.SetActive(false);
+        Game.instance.gameData.system.IsInventoryOpened = false;
+    }
+}

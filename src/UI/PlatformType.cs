@@ -1,0 +1,6 @@
+public enum PlatformType
+{
+    Switch,
+    PS4,
+    PC
+}
