@@ -55,7 +55,8 @@ public static class Program
         }
 
         Engine.Run(2f);
-        Console.WriteLine("[host] scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        string scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+        if (!string.IsNullOrEmpty(scene)) Console.WriteLine("[host] active scene: " + scene);
     }
 
     private static void Step(int frames)
