@@ -29,6 +29,10 @@ public class InventoryWindow : MonoBehaviour
     public void Hide()
     {
         gameObject.SetActive(false);
-        Game.instance.gameData.system.IsInventoryOpened = false;
+        var system = Game.instance.gameData.system;
+        system.IsInventoryOpened = false;
+        // Closing until the frame's end, so the back press that closed it does not also pause.
+        system.IsInventoryClosing = true;
+        Observable.EveryUpdate().Take(1).Subscribe(_ => system.IsInventoryClosing = false);
     }
 }
