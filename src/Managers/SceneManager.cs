@@ -1,16 +1,13 @@
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Scene changes: ChangeScene fades out, loads the scene and fades back in, IsInTransition
-/// meanwhile; PushScene loads a scene on top of the current one.
+/// meanwhile; PushScene loads a scene at once.
 /// </summary>
 public class SceneManager : MonoBehaviour
 {
     const float FadeTime = 0.5f;
-
-    readonly Stack<string> scenes = new Stack<string>();
 
     public bool IsInTransition { get; private set; }
 
@@ -26,7 +23,6 @@ public class SceneManager : MonoBehaviour
 
     public void PushScene(string sceneName)
     {
-        scenes.Push(sceneName);
         UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName);
     }
 
@@ -34,8 +30,6 @@ public class SceneManager : MonoBehaviour
     {
         IsInTransition = true;
         yield return new WaitForSeconds(FadeTime);
-        scenes.Clear();
-        scenes.Push(sceneName);
         UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName);
         yield return new WaitForSeconds(FadeTime);
         IsInTransition = false;
