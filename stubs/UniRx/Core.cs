@@ -42,7 +42,7 @@ namespace UniRx
     }
 
     // Calls observers from a snapshot, skipping any disposed meanwhile.
-    internal sealed class Subject<T> : IObservable<T>
+    public sealed class Subject<T> : IObservable<T>
     {
         sealed class Entry { public IObserver<T> observer; public bool dead; }
         List<Entry> entries = new List<Entry>();

@@ -40,7 +40,7 @@ namespace UniRx
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate) => Observable.Create<T>(o =>
             source.Subscribe(new AnonymousObserver<T>(x => { if (predicate(x)) o.OnNext(x); }, o.OnCompleted)));
 
-        internal static IObservable<TResult> Select<T, TResult>(this IObservable<T> source, Func<T, TResult> selector) => Observable.Create<TResult>(o =>
+        public static IObservable<TResult> Select<T, TResult>(this IObservable<T> source, Func<T, TResult> selector) => Observable.Create<TResult>(o =>
             source.Subscribe(new AnonymousObserver<T>(x => o.OnNext(selector(x)), o.OnCompleted)));
 
         public static IObservable<Unit> AsUnitObservable<T>(this IObservable<T> source) => source.Select(_ => Unit.Default);
