@@ -54,6 +54,8 @@ public class Game : MonoBehaviour
     void Start()
     {
         saveManager.Initialize();
+        // The game data begins as a new game, whichever way the title starts it.
+        saveManager.Reset();
         if (guiSystem)
         {
             guiSystem.Initialize(this);

@@ -145,6 +145,8 @@ public class TitleTests
         var console = System.Console.Out;
         System.Console.SetOut(output);
         anim.OnTitleAnimationEnd();
+        var data = Game.instance.gameData.player;
+        Assert.Equal((100, 100, 50, "MainQuest_001"), (data.currency.gold.Value, data.combat.currentHealth.Value, data.combat.currentMana.Value, data.quest.currentMainQuest?.id));
         Tap("New Game");
         anim.OnTitleAnimationEnd();
         Engine.Run(2f);
