@@ -16,7 +16,7 @@ public static class Program
         string dir = Environment.GetEnvironmentVariable("SAVE_DIR");
         if (string.IsNullOrEmpty(dir))
         {
-            dir = Directory.CreateTempSubdirectory("catquest-").FullName;
+            dir = Directory.CreateTempSubdirectory("game-").FullName;
         }
         Directory.CreateDirectory(dir);
         Application.persistentDataPath = dir;
