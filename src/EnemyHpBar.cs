@@ -55,6 +55,9 @@ public class EnemyHpBar : MonoBehaviour {
             midgroundBar.rectTransform.DOSizeDelta(sz, 0.2f, false).SetDelay(0.4f);
         }
         else {
+           // Pending tweens are stopped so they don't overwrite the snapped sizes.
+           foregroundBar.rectTransform.DOKill();
+           midgroundBar.rectTransform.DOKill();
            foregroundBar.rectTransform.sizeDelta = sz;
            midgroundBar.rectTransform.sizeDelta = sz;
         }

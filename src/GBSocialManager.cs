@@ -139,9 +139,12 @@ public class GBSocialManager : MonoBehaviour
 
     void OnAuthenticate(bool success)
     {
-        for(var i = 0; i < authCallbacks.Count; i++)
+        // Each queued caller hears one result; the queue is emptied before they run.
+        var callbacks = authCallbacks;
+        authCallbacks = new List<Action<bool>>();
+        for(var i = 0; i < callbacks.Count; i++)
         {
-            authCallbacks[i](success);
+            callbacks[i](success);
         }
     }
 

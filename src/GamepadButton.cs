@@ -66,14 +66,15 @@ public class GamepadButton : MonoBehaviour {
         }
 
         icon.enabled = hasController || (!hasController && !hideIfNoController);
-        // Native size is taken from the sprite held before the new glyph is set below.
-        icon.SetNativeSize();
 
+        // Native size is taken from the new glyph once it is set.
         if (!hasController && overrideIfNoController) {
             icon.sprite = Game.instance.input.GetGlyph((int)overrideButtonId);
+            icon.SetNativeSize();
             return;
         }
 
         icon.sprite = Game.instance.input.GetGlyph((int)buttonId);
+        icon.SetNativeSize();
     }
 }

@@ -9,6 +9,7 @@ public class HideSpriteTrigger : MonoBehaviour
 {
     SpriteRenderer[] renderers;
     CircleCollider2D collider;
+    int occupants;
 
     void Awake()
     {
@@ -22,6 +23,9 @@ public class HideSpriteTrigger : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D collider)
     {
+        if (occupants++ > 0)
+            return;
+
         // Any collider triggers this, not only the player, and a new fade runs on top of one still
         // playing.
         for (int i = 0; i < renderers.Length; i++)
@@ -32,6 +36,9 @@ public class HideSpriteTrigger : MonoBehaviour
 
     void OnTriggerExit2D(Collider2D collider)
     {
+        if (--occupants > 0)
+            return;
+
         for (int i = 0; i < renderers.Length; i++)
         {
             renderers[i].DOFade(1, 0.5f);

@@ -26,17 +26,17 @@ public class PlayerHpBar : MonoBehaviour {
             else {
                 icon.sprite = SpriteLoader.Get("Sprites/ui_undithered", "UI_iconHealth");
             }
-        });
+        }).AddTo(this);
 
         // Either stream firing redraws from both current values, so a change of maximum rescales
         // the bar too.
         Observable.Merge(c.currentDefence, c.defence).Subscribe(def => {
             UpdateDefBar(c.currentDefence.Value, c.defence.Value, true);
-        });
+        }).AddTo(this);
 
         Observable.Merge(c.currentHealth, c.hp).Subscribe(hp => {
             UpdateHpBar(c.currentHealth.Value, c.hp.Value, true);
-        });
+        }).AddTo(this);
     }
 
     public void UpdateDefBar(int value, int max, bool animated = true) {
@@ -51,6 +51,7 @@ public class PlayerHpBar : MonoBehaviour {
         }
         else {
             // Without animation only the foreground is set, so the midground keeps its last size.
+            defForegroundBar.rectTransform.DOKill();
             defForegroundBar.rectTransform.sizeDelta = sz;
         }
     }
@@ -66,6 +67,7 @@ public class PlayerHpBar : MonoBehaviour {
             hpMidgroundBar.rectTransform.DOSizeDelta(sz, 0.2f, false).SetDelay(0.4f);
         }
         else {
+            hpForegroundBar.rectTransform.DOKill();
             hpForegroundBar.rectTransform.sizeDelta = sz;
         }
     }

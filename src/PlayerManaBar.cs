@@ -16,10 +16,10 @@ public class PlayerManaBar : MonoBehaviour {
     void Start() {
         var combat = Game.instance.gameData.player.combat;
 
-        // Only current mana is merged, so a change of max mana alone does not redraw the bar.
-        Observable.Merge(combat.currentMana).Subscribe(mana => {
+        // Either stream firing redraws from both values, so a change of max mana rescales the bar.
+        Observable.Merge(combat.currentMana, combat.maxMana).Subscribe(mana => {
             UpdateManaBar(combat.currentMana.Value, Game.instance.gameData.player.combat.maxMana.Value, true);
-        });
+        }).AddTo(this);
     }
 
     public void UpdateManaBar(int value, int max, bool animated = true) {
@@ -33,6 +33,7 @@ public class PlayerManaBar : MonoBehaviour {
         }
         else {
             // Without animation only the foreground is set and the midground stays as it was.
+            foregroundBar.rectTransform.DOKill();
             foregroundBar.rectTransform.sizeDelta = sz;
         }
     }

@@ -9,6 +9,7 @@ public class ShowSpriteTrigger : MonoBehaviour
 {
     SpriteRenderer[] renderers;
     CircleCollider2D collider;
+    int occupants;
 
     void Awake()
     {
@@ -28,6 +29,9 @@ public class ShowSpriteTrigger : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D collider)
     {
+        if (occupants++ > 0)
+            return;
+
         for (int i = 0; i < renderers.Length; i++)
         {
             renderers[i].DOFade(1, 0.5f);
@@ -36,6 +40,9 @@ public class ShowSpriteTrigger : MonoBehaviour
 
     void OnTriggerExit2D(Collider2D collider)
     {
+        if (--occupants > 0)
+            return;
+
         for (int i = 0; i < renderers.Length; i++)
         {
             renderers[i].DOFade(0, 0.5f);

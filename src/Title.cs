@@ -134,8 +134,8 @@ public class Title : MonoBehaviour
         settingsPanel.Hide();
         languageSelectPanel.Hide();
 
-        // Back closes the language panel if it is open, and otherwise asks whether to quit. It is
-        // ignored once the game has started.
+        // Back closes the language panel if it is open, leaves an open dialog to take it as no,
+        // and otherwise asks whether to quit. It is ignored once the game has started.
         Game.gameStream
         .EventsOfType<AndroidAction>()
         .Where(a => a.type == AndroidAction.ActionType.BACK && !started)
@@ -143,6 +143,11 @@ public class Title : MonoBehaviour
             if (languageSelectPanel.gameObject.activeInHierarchy)
             {
                 languageSelectPanel.Hide();
+                return;
+            }
+
+            if (confirmationPanel.gameObject.activeInHierarchy)
+            {
                 return;
             }
 

@@ -60,6 +60,7 @@ public class TreeShakeTrigger : GameTrigger
 			.Append(rendererTransform.DOScale(leaningRightScale, 0.1f))
 			.Append(rendererTransform.DOScale(leaningLeftScale, 0.1f))
 			.Append(rendererTransform.DOScale(cachedScale, 0.1f))
+			.SetTarget(rendererTransform)
 			.OnKill(() => rendererTransform.localScale = cachedScale);
 
 		Game.instance.audioManager.PlayEffect(sfx_rustle);

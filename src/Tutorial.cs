@@ -15,6 +15,6 @@ public class Tutorial : MonoBehaviour
 		})
 		.Subscribe(e => {
 			Game.instance.sceneManager.PushScene("Cutscene_LeaveFoundersIsle");
-		});
+		}).AddTo(this);
 	}
 }

@@ -23,7 +23,7 @@ namespace DG.Tweening
         internal float FullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
         internal virtual void Startup() { }
         internal abstract void Render(float time);
-        internal virtual bool Targets(object o) => ReferenceEquals(target, o);
+        internal bool Targets(object o) => ReferenceEquals(target, o);
 
         // Puts the tween at p seconds after its delay; loops and yoyo fold p into one pass.
         internal void Goto(float p)
@@ -104,8 +104,6 @@ namespace DG.Tweening
                 if (local >= full && !t.completed) { t.completed = true; t.onComplete?.Invoke(); }
             }
         }
-
-        internal override bool Targets(object o) => items.Exists(i => i.tween.Targets(o));
     }
 
     public static class DOTween
@@ -125,7 +123,7 @@ namespace DG.Tweening
 
         internal static Tweener To(object target, float duration, Func<Action<float>> init) => Add(new Tweener(target, duration, init));
 
-        // Kills the free-standing tweens and sequences that animate target.
+        // Kills the free-standing tweens and sequences whose target is target; tweens inside a sequence go with it.
         public static int Kill(object target)
         {
             var hit = tweens.FindAll(t => t.active && t.Targets(target));
@@ -153,6 +151,7 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween { t.loops = loops == 0 ? 1 : loops; t.loopType = loopType; return t; }
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
         public static T Play<T>(this T t) where T : Tween => t;

@@ -203,11 +203,16 @@ public class StartSaveTests
     public void QuestlineEndPushesCutscene()
     {
         TestGame.Start();
-        new GameObject("Tutorial").AddComponent<Tutorial>();
+        var tutorial = new GameObject("Tutorial").AddComponent<Tutorial>();
         Engine.Step(1f / 60f);
         Pub(new QuestEvent { type = QuestEvent.EventType.QUEST_COMPLETE });
         Assert.Null(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Pub(new QuestEvent { type = QuestEvent.EventType.QUESTLINE_COMPLETE });
         Assert.Equal("Cutscene_LeaveFoundersIsle", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("MainWorldMap");
+        UnityEngine.Object.Destroy(tutorial.gameObject);
+        Engine.Step(1f / 60f);
+        Pub(new QuestEvent { type = QuestEvent.EventType.QUESTLINE_COMPLETE });
+        Assert.Equal("MainWorldMap", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 }

@@ -72,6 +72,9 @@ public class TitleTests
         Assert.False(O("ConfirmationPanel").activeSelf);
         Assert.Null(Scene());
         Tap("New Game");
+        Back();
+        Assert.False(O("ConfirmationPanel").activeSelf);
+        Tap("New Game");
         Tap("Yes");
         Engine.Run(1f);
         Assert.Equal("Cutscene_Intro", Scene());

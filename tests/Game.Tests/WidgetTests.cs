@@ -28,8 +28,8 @@ public class WidgetTests
         var c = TestGame.Start().gameData.player.combat;
         Image icon = Img(), bg = Img(), hpMid = Img(), hpFg = Img(), defMid = Img(), defFg = Img(), mMid = Img();
         bg.rectTransform.sizeDelta = new Vector2(200, 20);
-        Make<PlayerHpBar>("icon", icon, "backgroundBar", bg, "hpMidgroundBar", hpMid, "hpForegroundBar", hpFg, "defMidgroundBar", defMid, "defForegroundBar", defFg);
-        Make<PlayerManaBar>("icon", Img(), "backgroundBar", bg, "midgroundBar", mMid, "foregroundBar", Img());
+        var hpBar = Make<PlayerHpBar>("icon", icon, "backgroundBar", bg, "hpMidgroundBar", hpMid, "hpForegroundBar", hpFg, "defMidgroundBar", defMid, "defForegroundBar", defFg);
+        var manaBar = Make<PlayerManaBar>("icon", Img(), "backgroundBar", bg, "midgroundBar", mMid, "foregroundBar", Img());
         Engine.Step(1f / 60f);
         Assert.Equal("UI_iconHealth", icon.sprite.name);
         c.hp.Value = 100; c.currentHealth.Value = 50;
@@ -49,6 +49,12 @@ public class WidgetTests
         Assert.Equal(new Vector2(0, 20), defFg.rectTransform.sizeDelta);
         c.currentDefence.Value = 0;
         Assert.Equal("UI_iconHealth", icon.sprite.name);
+        UnityEngine.Object.Destroy(hpBar.gameObject);
+        UnityEngine.Object.Destroy(manaBar.gameObject);
+        Engine.Step(1f / 60f);
+        c.currentHealth.Value = 100; c.currentMana.Value = 40;
+        Engine.Run(0.7f);
+        Assert.True(half == hpMid.rectTransform.sizeDelta && new Vector2(50, 20) == mMid.rectTransform.sizeDelta);
     }
 
     /// <summary>J21: the enemy bar follows position, size and sorting order; repeated pulses do not stack.</summary>
@@ -69,6 +75,10 @@ public class WidgetTests
         Assert.NotEqual(new Vector2(22, 16), mid.rectTransform.sizeDelta);
         Engine.Run(0.4f);
         Assert.Equal(new Vector2(22, 16), mid.rectTransform.sizeDelta);
+        bar.UpdateBar(4, 4);
+        bar.UpdateBar(2, 4, false);
+        Engine.Run(0.7f);
+        Assert.True(new Vector2(44, 16) == fg.rectTransform.sizeDelta && new Vector2(44, 16) == mid.rectTransform.sizeDelta);
         bar.ShowIcon(true);
         Engine.Run(0.25f);
         Assert.Equal(1.2, icon.transform.localScale.x, 2);

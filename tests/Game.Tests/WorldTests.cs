@@ -4,6 +4,7 @@ using System.Linq;
 using GooglePlayGames;
 using UniRx;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 using Xunit;
 
 public class WorldTests
@@ -184,6 +185,21 @@ public class WorldTests
         Assert.Equal(0, fresh.GetSteps("ACHIEVEMENT_ID_LEVEL99"));
         Assert.Contains("[achievements]", Out(GBSocialManager.instance.ShowAchievementsUI));
         Assert.True(fresh.localUser.authenticated);
+
+        Social.Active = new SignedOut();
+        int calls = 0;
+        GBSocialManager.instance.Authenticate(ok => calls++);
+        GBSocialManager.instance.Authenticate(null);
+        Assert.Equal(1, calls);
+    }
+
+    /// <summary>A platform whose sign-in always fails.</summary>
+    class SignedOut : ISocialPlatform, ILocalUser
+    {
+        public bool authenticated => false;
+        public void Authenticate(Action<bool> callback) => callback(false);
+        public ILocalUser localUser => this;
+        public void ShowAchievementsUI() { }
     }
 
     /// <summary>J17: the player entering and leaving publishes objective and marker events; a tree shakes once.</summary>
