@@ -23,7 +23,6 @@ namespace DG.Tweening
         internal float FullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
         internal virtual void Startup() { }
         internal abstract void Render(float time);
-        internal bool Targets(object o) => ReferenceEquals(target, o);
 
         // Puts the tween at p seconds after its delay; loops and yoyo fold p into one pass.
         internal void Goto(float p)
@@ -126,7 +125,7 @@ namespace DG.Tweening
         // Kills the free-standing tweens and sequences whose target is target; tweens inside a sequence go with it.
         public static int Kill(object target)
         {
-            var hit = tweens.FindAll(t => t.active && t.Targets(target));
+            var hit = tweens.FindAll(t => t.active && ReferenceEquals(t.target, target));
             foreach (var t in hit) t.Kill();
             tweens.RemoveAll(t => !t.active);
             return hit.Count;
